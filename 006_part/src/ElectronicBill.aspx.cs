@@ -1,0 +1,34 @@
+using System;
+using System.Data;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+public partial class Phone_StudentPay_ElectronicBill : System.Web.UI.Page
+{
+    protected string strOpenID = string.Empty;
+    protected string strFtablename = string.Empty;
+    protected string strStudentName = string.Empty;
+    protected string strSex = string.Empty;
+    protected string strStID = string.Empty;
+    protected string strClass = string.Empty;
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        strOpenID = Request.QueryString["oi"];
+        CCLog.Error("strStudentName:" + strOpenID);
+        strFtablename = new DAL().GetFieldByWhere("user_id", "w_user", "open_id", strOpenID);
+        //student count base infomation
+        DataSet dsStInfo = new DAL().GetFieldByWhereDs("FCARDNO,MC,fsex,fcity", "ORYERP_CUST_STU", "Ftablename", strFtablename);
+        if (dsStInfo != null && dsStInfo.Tables[0].Rows.Count > 0)
+        {
+            strStID = dsStInfo.Tables[0].Rows[0]["FCARDNO"].ToString();
+            strStudentName = dsStInfo.Tables[0].Rows[0]["MC"].ToString();
+            strSex = dsStInfo.Tables[0].Rows[0]["fsex"].ToString();
+            strClass = dsStInfo.Tables[0].Rows[0]["fcity"].ToString();
+        }
+        else
+        {
+            CCLog.Error("未找到此信息");
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Data;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+public partial class Phone_StudentPay_QueryPayFeeList : System.Web.UI.Page
+{
+    protected string strFtablename = string.Empty;
+    protected string strTerm = string.Empty;
+    protected string strStudentName = string.Empty;
+    protected string strSex = string.Empty;
+    protected string strStID = string.Empty;
+    protected string strClass = string.Empty;
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        string strOpenID = Request.QueryString["oi"];
+        CCLog.Error("strStudentName:" + strOpenID);
+        if (!string.IsNullOrWhiteSpace(Request.QueryString["zcid"]) && !string.IsNullOrWhiteSpace(Request.QueryString["term"]))
+        {
+            strFtablename = Request.QueryString["zcid"];
+            strTerm = Request.QueryString["term"];
+        }
+        else if (!string.IsNullOrWhiteSpace(strOpenID))
+        {
+            strFtablename = new DAL().GetFieldByWhere("user_id", "w_user", "open_id", strOpenID);
+            strTerm = "全部";
+        }
+        //student count base infomation
+        DataSet dsStInfo = new DAL().GetFieldByWhereDs("FCARDNO,MC,fsex,fcity", "ORYERP_CUST_STU", "Ftablename", strFtablename);
+        if (dsStInfo != null && dsStInfo.Tables[0].Rows.Count > 0)
+        {
+            strStID = dsStInfo.Tables[0].Rows[0]["FCARDNO"].ToString();
+            strStudentName = dsStInfo.Tables[0].Rows[0]["MC"].ToString();
+            strSex = dsStInfo.Tables[0].Rows[0]["fsex"].ToString();
+            strClass = dsStInfo.Tables[0].Rows[0]["fcity"].ToString();
+        }
+        else
+        {
+            CCLog.Error("未找到此信息");
+        }
+    }
+}
