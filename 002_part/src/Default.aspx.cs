@@ -247,6 +247,6 @@ public partial class Phone_Default : System.Web.UI.Page
     }
 
     static Dictionary<string, WebCredential> creds = new Dictionary<string, WebCredential>();
-    static string TokenUrl = "https://api.weixin.qq.com/sns/oauth2/access_token?appid={0}&secret={1}&code={2}&grant_type=authorization_code";
-    static string RefreshTokenUrl = "https://api.weixin.qq.com/sns/oauth2/refresh_token?appid={0}&grant_type=refresh_token&refresh_token={1}";
+    static string TokenUrl = ConfigHelper.GetValue("WxApiUrl") + "sns/oauth2/access_token?appid={0}&secret={1}&code={2}&grant_type=authorization_code";
+    static string RefreshTokenUrl = ConfigHelper.GetValue("WxApiUrl") + "sns/oauth2/refresh_token?appid={0}&grant_type=refresh_token&refresh_token={1}";
 }

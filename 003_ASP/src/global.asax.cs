@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 
 
 using DynamicUpdate;
-using DynamicUpdate.DataModel;
 
 using DingTalk.Json;
 using DingTalk.Sdk;

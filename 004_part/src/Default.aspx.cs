@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using PubUnit;
 
 public partial class Phone_StudentPay_Default : System.Web.UI.Page
 {
@@ -22,7 +21,7 @@ public partial class Phone_StudentPay_Default : System.Web.UI.Page
         CCLog.Error("strOpenID:" + strOpenID);
 
         string strTableName = new DAL().GetFieldByWhere("user_id", "w_user", "open_id", strOpenID);
-        strStudentName = new DAL().GetFieldByWhere("MC", "TALVEBEX_CUST_STU", "Ftablename", strTableName);
+        strStudentName = new DAL().GetFieldByWhere("MC", "ORYERP_CUST_STU", "Ftablename", strTableName);
 
         var isBind = new DAL().GetFieldByWhere("w_user_query", "open_id", strOpenID);
         if (isBind)

@@ -1,4 +1,3 @@
-using PubUnit;
 using System;
 using System.Data;
 using System.Web;
@@ -24,7 +23,7 @@ public partial class Phone_StudentPay_ElecInvoice : System.Web.UI.Page
         CCLog.Error("strOpenID:" + strOpenID);
 
         strFtablename = new DAL().GetFieldByWhere("user_id", "w_user", "open_id", strOpenID);
-        DataSet ds = new DAL().GetFieldByWhereDs("FCARDNO,MC,fsex,fcity", "TALVEBEX_CUST_STU", "Ftablename", strFtablename);
+        DataSet ds = new DAL().GetFieldByWhereDs("FCARDNO,MC,fsex,fcity", "ORYERP_CUST_STU", "Ftablename", strFtablename);
         if (ds != null && ds.Tables[0].Rows.Count > 0)
         {
             strStID = ds.Tables[0].Rows[0]["FCARDNO"].ToString();

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using PubUnit;
 
 public partial class Phone_StudentPay_ElectronicBill : System.Web.UI.Page
 {
@@ -18,7 +17,7 @@ public partial class Phone_StudentPay_ElectronicBill : System.Web.UI.Page
         CCLog.Error("strStudentName:" + strOpenID);
 
         strFtablename = new DAL().GetFieldByWhere("user_id", "w_user", "open_id", strOpenID);
-        DataSet ds = new DAL().GetFieldByWhereDs("FCARDNO,MC,fsex,fcity", "TALVEBEX_CUST_STU", "Ftablename", strFtablename);
+        DataSet ds = new DAL().GetFieldByWhereDs("FCARDNO,MC,fsex,fcity", "ORYERP_CUST_STU", "Ftablename", strFtablename);
 
         if (ds != null && ds.Tables[0].Rows.Count > 0)
         {

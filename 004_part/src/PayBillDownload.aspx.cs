@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Web.UI;
 using System.Data;
-using PubUnit;
 using System.Drawing;
 using System.Data.SqlClient;
 using DynamicUpdate;
@@ -245,7 +244,7 @@ public partial class Phone_StudentPay_PayBillDownload : System.Web.UI.Page
             if (bg_type == 3)
             {
                 gh.DrawString(item.IdCard, font, brushfont, 260, 68);
-                gh.DrawString(item.Comment2, font, brushfont, 520, 180);
+                gh.DrawString(item.Comment1, font, brushfont, 520, 180);
                 gh.DrawString(item.Comment2, font, brushfont, 520, 220);
             }
 
@@ -330,31 +329,8 @@ public partial class Phone_StudentPay_PayBillDownload : System.Web.UI.Page
     }
 }
 
-public class BillItem
+public partial class BillItem
 {
-    public BillItem()
-    {
-        Items = new List<Tuple<string, decimal>>();
-    }
-
-    public DateTime Date { get; set; }
-    public string BillNo { get; set; }
-
-    public string Tip { get; set; }
-
-    public List<Tuple<string, decimal>> Items { get; set; }
-
-    public decimal Total { get; set; }
-
-    public string School { get; set; }
-
-    public string Oper1 { get; set; }
-
-    public string Oper2 { get; set; }
-
-    public int Num { get; set; }
-
-
     public string IdCard { get; set; }
 
     public string Comment1 { get; set; }

@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Data;
-using PubUnit;
 
 public partial class Phone_StudentPay_PayFeeList : System.Web.UI.Page
 {
@@ -26,7 +25,7 @@ public partial class Phone_StudentPay_PayFeeList : System.Web.UI.Page
         {
             strZcID = new DAL().GetFieldByWhere("user_id", "w_user", "open_id", strStuOpenID);
             CCLog.Error("进入微信支付页面：学生微信strOpenID:" + strStuOpenID + ",注册号:strZcID:" + strZcID);
-            DataSet ds = new DAL().GetFieldByWhereDs("FCARDNO,MC,fsex,fcity", "TALVEBEX_CUST_STU", "Ftablename", strZcID);
+            DataSet ds = new DAL().GetFieldByWhereDs("FCARDNO,MC,fsex,fcity", "ORYERP_CUST_STU", "Ftablename", strZcID);
 
             if (ds != null && ds.Tables[0].Rows.Count > 0)
             {

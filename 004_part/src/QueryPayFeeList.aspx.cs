@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using PubUnit;
 
 public partial class Phone_StudentPay_QueryPayFeeList : System.Web.UI.Page
 {
@@ -28,7 +27,7 @@ public partial class Phone_StudentPay_QueryPayFeeList : System.Web.UI.Page
             strTerm = "全部";
         }
 
-        DataSet ds = new DAL().GetFieldByWhereDs("FCARDNO,MC,fsex,fcity", "TALVEBEX_CUST_STU", "Ftablename", strFtablename);
+        DataSet ds = new DAL().GetFieldByWhereDs("FCARDNO,MC,fsex,fcity", "ORYERP_CUST_STU", "Ftablename", strFtablename);
 
         if (ds != null && ds.Tables[0].Rows.Count > 0)
         {

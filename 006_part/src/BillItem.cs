@@ -4,7 +4,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-public class BillItem
+public partial class BillItem
 {
     public DateTime Date { get; set; }
     public string BillNo { get; set; }

@@ -1,4 +1,3 @@
-using MilaRex.Class;
 using System;
 using System.Web;
 using System.Web.Security;
