@@ -88,6 +88,7 @@ public class AppCodeTests
     [Fact]
     public void AWechatTokenIsReplacedOnSaveAndReadOnlyWhileFresh()
     {
+        Site.Sql("delete from w_wechat_token where appid='appTest'");
         var dal = new DAL();
         long later = UtilHelper.FromDateTime(DateTime.Now.AddHours(1));
         dal.SaveWechatToken("appTest", "first", later);
