@@ -86,6 +86,25 @@ public class AppCodeTests
     }
 
     [Fact]
+    public void UpdateSmsSetChangesTheNameThePasswordAndTheUrl()
+    {
+        Site.Sql("create table if not exists w_sms_set (staff_id varchar(50), sms_name varchar(50), sms_passwd varchar(50), sms_url varchar(200))");
+        Site.Sql("delete from w_sms_set where staff_id='F-SMS'");
+        var dal = new DAL();
+        dal.InsertSmsSet("F-SMS", "name1", "pw1", "http://127.0.0.1/sms1");
+        dal.UpdateSmsSet("F-SMS", "name2", "pw2", "http://127.0.0.1/sms2");
+        DataRow row = Site.Query("select * from w_sms_set where staff_id='F-SMS'").Rows[0];
+        Assert.Equal(new object[] { "name2", "pw2", "http://127.0.0.1/sms2" }, new[] { row["sms_name"], row["sms_passwd"], row["sms_url"] });
+    }
+
+    [Fact]
+    public void ThePaymentKeyIsTheKeySetting()
+    {
+        // tests/App.config sets KEY, as web/Configs/system.config does for the site.
+        Assert.Equal("testkey", new ALRITOR.DORRIVIO.Lib.DataConfig().GetKey());
+    }
+
+    [Fact]
     public void AWechatTokenIsReplacedOnSaveAndReadOnlyWhileFresh()
     {
         Site.Sql("delete from w_wechat_token where appid='appTest'");

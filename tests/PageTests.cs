@@ -22,14 +22,20 @@ public class PageTests
     }
 
     [Fact]
-    public void UserDelUnbindsAndSaysWhetherItDid()
+    public void UserDelUnbindsTheSignedInOpenidAndSaysWhetherItDid()
     {
         Site.Bind("oDel", 1, "S-DEL2", "蒋五");
+        Site.Bind("oDelOther", 1, "S-DEL3", "蒋六");
         Site.Sql("insert into w_user_query (user_tel, open_id) values ('131', 'oDel')");
-        Assert.Contains("alert('解除绑定成功！');window.location='../Phone/Default.aspx';", Site.Text("Phone/UserDel.aspx?opID=oDel"));
+        string cookie = Site.SessionOf("oDel");
+        // Another visitor, or the signed-in one, cannot unbind an openid that is not theirs.
+        Assert.Contains("alert('解除绑定失败！');", Site.Text("Phone/UserDel.aspx?opID=oDel"));
+        Assert.Contains("alert('解除绑定失败！');", Site.Text("Phone/UserDel.aspx?opID=oDelOther", cookie));
+        Assert.Equal(2, Site.Query("select * from w_user where open_id in ('oDel', 'oDelOther')").Rows.Count);
+        Assert.Contains("alert('解除绑定成功！');window.location='../Phone/Default.aspx';", Site.Text("Phone/UserDel.aspx?opID=oDel", cookie));
         Assert.Equal(0, Site.Query("select * from w_user where open_id='oDel'").Rows.Count);
         Assert.Equal(0, Site.Query("select * from w_user_query where open_id='oDel'").Rows.Count);
-        Assert.Contains("alert('解除绑定失败！');", Site.Text("Phone/UserDel.aspx?opID=oDel"));
+        Assert.Contains("alert('解除绑定失败！');", Site.Text("Phone/UserDel.aspx?opID=oDel", cookie));
     }
 
     [Fact]
@@ -64,16 +70,21 @@ public class PageTests
     }
 
     [Fact]
-    public void QueryPayFeeListTakesZcidAndTermBeforeTheOpenid()
+    public void QueryPayFeeListTakesTheVisitorsOwnZcidAndTermBeforeTheOpenid()
     {
         Site.Bind("oQuery", 1, "S-Q1", "杨八");
         Site.Bind("oQueryOther", 1, "S-Q2", "朱九");
-        string html = Site.Text("Phone/StudentPay/QueryPayFeeList.aspx?oi=oQuery&zcid=S-Q2&term=" + Uri.EscapeDataString("2026秋"));
-        Assert.Contains("注册号: S-Q2 学期: 2026秋", html);
-        Assert.Contains("姓名: 朱九", html);
-        html = Site.Text("Phone/StudentPay/QueryPayFeeList.aspx?oi=oQuery&zcid=S-Q2");
-        Assert.Contains("注册号: S-Q1 学期: 全部", html);
+        string term = "&term=" + Uri.EscapeDataString("2026秋");
+        string html = Site.Text("Phone/StudentPay/QueryPayFeeList.aspx?oi=oQuery&zcid=S-Q1" + term);
+        Assert.Contains("注册号: S-Q1 学期: 2026秋", html);
         Assert.Contains("姓名: 杨八", html);
+        html = Site.Text("Phone/StudentPay/QueryPayFeeList.aspx?oi=oQuery&zcid=S-Q1");
+        Assert.Contains("注册号: S-Q1 学期: 全部", html);
+        // Another student's registration id shows the visitor's own record, or nothing without an openid.
+        html = Site.Text("Phone/StudentPay/QueryPayFeeList.aspx?oi=oQuery&zcid=S-Q2" + term);
+        Assert.Contains("注册号: S-Q1 学期: 全部", html);
+        Assert.DoesNotContain("朱九", html);
+        Assert.DoesNotContain("朱九", Site.Text("Phone/StudentPay/QueryPayFeeList.aspx?zcid=S-Q2" + term));
     }
 
     [Fact]

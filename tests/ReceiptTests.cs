@@ -69,6 +69,11 @@ public class ReceiptTests
             {
                 Assert.True(File.Exists(Receipt(file)), file);
             }
+            if (bgType == "3")
+            {
+                // The grade (高一) is drawn at y 180 and the pay way (微信), of far more strokes, at y 220.
+                Assert.InRange(Ink(listed[0], 180), 1, Ink(listed[0], 220) * 4 / 5);
+            }
         }
     }
 
@@ -89,6 +94,23 @@ public class ReceiptTests
             }
         }
         return false;
+    }
+
+    /// <summary>How many dark pixels a line of text drawn at x 520 and the given y has.</summary>
+    static int Ink(string file, int top)
+    {
+        int ink = 0;
+        using (var image = new Bitmap(Receipt(file)))
+        {
+            for (int y = top; y < top + 20; y++)
+            {
+                for (int x = 520; x < 580; x++)
+                {
+                    ink += image.GetPixel(x, y).GetBrightness() < 0.8f ? 1 : 0;
+                }
+            }
+        }
+        return ink;
     }
 
     [Fact]

@@ -36,9 +36,14 @@ public static class Site
         return dir.FullName;
     }
 
-    public static HttpResponseMessage Get(string path)
+    public static HttpResponseMessage Get(string path, string cookie = null)
     {
-        return client.GetAsync(path.StartsWith("http") ? path : Url + path).Result;
+        var request = new HttpRequestMessage(HttpMethod.Get, path.StartsWith("http") ? path : Url + path);
+        if (cookie != null)
+        {
+            request.Headers.Add("Cookie", cookie);
+        }
+        return client.SendAsync(request).Result;
     }
 
     public static HttpResponseMessage Post(string path, params string[] form)
@@ -47,9 +52,9 @@ public static class Site
         return client.PostAsync(Url + path, new FormUrlEncodedContent(fields)).Result;
     }
 
-    public static string Text(string path)
+    public static string Text(string path, string cookie = null)
     {
-        var response = Get(path);
+        var response = Get(path, cookie);
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);
         return response.Content.ReadAsStringAsync().Result;
     }
@@ -106,6 +111,14 @@ public static class Site
         back = RedirectOf(authorize + "&openid=" + openid);
         Assert.StartsWith(Url + "Phone/Default.aspx?code=", back);
         return Text(back);
+    }
+
+    /// <summary>Signs openid in as SignIn does; returns the session cookie that Phone/Default.aspx set for it.</summary>
+    public static string SessionOf(string openid)
+    {
+        string back;
+        SignIn(openid, out back);
+        return Get(back).Headers.GetValues("Set-Cookie").First(c => c.StartsWith("ASP.NET_SessionId=")).Split(';')[0];
     }
 
     public static string Setting(string key)

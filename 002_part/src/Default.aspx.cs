@@ -1,6 +1,7 @@
 using Loogn.WeiXinSDK;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -141,6 +142,8 @@ public partial class Phone_Default : System.Web.UI.Page
                     Response.Redirect(ConfigHelper.GetValue("DomainUrl") + ConfigHelper.GetValue("d_callBackUrl"));
                 }
             }
+            //本次会话登录的openid, UserDel 只解除它的绑定
+            Session["openid"] = strOpenID;
         }
         catch (Exception ex)
         {
@@ -194,6 +197,7 @@ public partial class Phone_Default : System.Web.UI.Page
             {
                 tmp.Write(bs, 0, n);
             }
+            rspStream.Close();
             tmp.Position = 0;
             return new Tuple<System.IO.Stream, string, string>(tmp, ct, string.Empty);
         }
@@ -246,7 +250,7 @@ public partial class Phone_Default : System.Web.UI.Page
         return cred;
     }
 
-    static Dictionary<string, WebCredential> creds = new Dictionary<string, WebCredential>();
+    static ConcurrentDictionary<string, WebCredential> creds = new ConcurrentDictionary<string, WebCredential>();
     static string TokenUrl = ConfigHelper.GetValue("WxApiUrl") + "sns/oauth2/access_token?appid={0}&secret={1}&code={2}&grant_type=authorization_code";
     static string RefreshTokenUrl = ConfigHelper.GetValue("WxApiUrl") + "sns/oauth2/refresh_token?appid={0}&grant_type=refresh_token&refresh_token={1}";
 }

@@ -21,8 +21,8 @@ public partial class Phone_UserDel : System.Web.UI.Page
 
             CCLog.Error("解绑操作,strOpenID: " + opID + ",strUser_id:" + sValue);
 
-            //删除绑定关系
-            int[] rn = dals.DelWxUser(opID);
+            //删除绑定关系: 只解除本次会话在 Phone/Default.aspx 登录的 openid 的绑定
+            int[] rn = opID == Session["openid"] as string ? dals.DelWxUser(opID) : new int[1];
             if (rn[0] > 0)
             {
                 Tools.WriteAlertAndRedict("解除绑定成功！", "../Phone/Default.aspx", Page);

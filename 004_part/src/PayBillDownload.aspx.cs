@@ -156,6 +156,8 @@ public partial class Phone_StudentPay_PayBillDownload : System.Web.UI.Page
                 Brush brush1 = new SolidBrush(Color.FromArgb(111, 106, 110));
                 Font fontTitl = new Font("微软雅黑", 16);
                 gh.DrawString(string.Format("{0}专用收据", item.School), fontTitl, brush1, 300, 10);
+                fontTitl.Dispose();
+                brush1.Dispose();
 
             }
             Brush brushfont = new SolidBrush(Color.FromArgb(49, 126, 243));
@@ -203,7 +205,10 @@ public partial class Phone_StudentPay_PayBillDownload : System.Web.UI.Page
             jpg.Save(Server.MapPath("~") + string.Format("/images/bill/{0}", path), ImageFormat.Jpeg);
 
             font.Dispose();
+            brushfont.Dispose();
+            sf.Dispose();
             gh.Dispose();
+            yzpng.Dispose();
             jpg.Dispose();
 
 
@@ -304,7 +309,10 @@ public partial class Phone_StudentPay_PayBillDownload : System.Web.UI.Page
             jpg.Save(Server.MapPath("~") + string.Format("/images/bill/{0}", path), ImageFormat.Jpeg);
 
             font.Dispose();
+            brushfont.Dispose();
+            sf.Dispose();
             gh.Dispose();
+            yzpng.Dispose();
             jpg.Dispose();
 
 

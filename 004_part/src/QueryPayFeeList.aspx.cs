@@ -16,7 +16,9 @@ public partial class Phone_StudentPay_QueryPayFeeList : System.Web.UI.Page
         CCLog.Error("strStudentName:" + strOpenID);
 
 
-        if (!string.IsNullOrWhiteSpace(Request.QueryString["zcid"]) && !string.IsNullOrWhiteSpace(Request.QueryString["term"]))
+        // A registration id is taken only when it is the one bound to the visitor's openid.
+        if (!string.IsNullOrWhiteSpace(Request.QueryString["zcid"]) && !string.IsNullOrWhiteSpace(Request.QueryString["term"])
+            && Request.QueryString["zcid"] == new DAL().GetFieldByWhere("user_id", "w_user", "open_id", strOpenID))
         {
             strFtablename = Request.QueryString["zcid"];
             strTerm = Request.QueryString["term"];

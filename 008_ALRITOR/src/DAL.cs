@@ -407,10 +407,10 @@ where a.staff_id=b.staff_id
     public int UpdateSmsSet(string staff_id, string sms_name, string sms_passwd, string sms_url)
     {
         int result = 0;
-        string sql = "update w_sms_set set sms_name=?,sms_passwd=? where staff_id=?";
+        string sql = "update w_sms_set set sms_name=?,sms_passwd=?,sms_url=? where staff_id=?";
         du.ExecSQL(new string[] { sql }, 
             new object[][] { 
-            new object[]{sms_name,sms_passwd, staff_id}
+            new object[]{sms_name,sms_passwd,sms_url, staff_id}
             });
         return result;
     }    
@@ -989,11 +989,12 @@ where item_guid=? and workguid=? ";
         HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
         request.Method = "get";
 
-        HttpWebResponse WebResponse = request.GetResponse() as HttpWebResponse;
-
-        StreamReader sr = new StreamReader(WebResponse.GetResponseStream(), Encoding.UTF8);
         String Html = "";
-        Html = sr.ReadToEnd();
+        using (HttpWebResponse WebResponse = request.GetResponse() as HttpWebResponse)
+        using (StreamReader sr = new StreamReader(WebResponse.GetResponseStream(), Encoding.UTF8))
+        {
+            Html = sr.ReadToEnd();
+        }
 
         CommonJsonModel model = new CommonJsonModel(Html);
 
@@ -1046,11 +1047,12 @@ where item_guid=? and workguid=? ";
         HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
         request.Method = "get";
 
-        HttpWebResponse WebResponse = request.GetResponse() as HttpWebResponse;
-
-        StreamReader sr = new StreamReader(WebResponse.GetResponseStream(), Encoding.UTF8);
         String Html = "";
-        Html = sr.ReadToEnd();
+        using (HttpWebResponse WebResponse = request.GetResponse() as HttpWebResponse)
+        using (StreamReader sr = new StreamReader(WebResponse.GetResponseStream(), Encoding.UTF8))
+        {
+            Html = sr.ReadToEnd();
+        }
 
         CommonJsonModel model = new CommonJsonModel(Html);
 
@@ -1066,10 +1068,12 @@ where item_guid=? and workguid=? ";
         HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
         request.Method = "get";
 
-        HttpWebResponse WebResponse = request.GetResponse() as HttpWebResponse;
-
-        StreamReader sr = new StreamReader(WebResponse.GetResponseStream(), Encoding.Default);
-        String Html = sr.ReadToEnd();
+        String Html = "";
+        using (HttpWebResponse WebResponse = request.GetResponse() as HttpWebResponse)
+        using (StreamReader sr = new StreamReader(WebResponse.GetResponseStream(), Encoding.Default))
+        {
+            Html = sr.ReadToEnd();
+        }
 
         CommonJsonModel model = new CommonJsonModel(Html);
 

@@ -25,7 +25,10 @@ public class Tools
         int[] resultnum = new int[num];
         for (int i = 0; i < num; i++)
         {
-            resultnum[i] = rnd.Next(minValue, maxValue);
+            lock (rnd)
+            {
+                resultnum[i] = rnd.Next(minValue, maxValue + 1);
+            }
         }
         return resultnum;
     }
@@ -38,7 +41,10 @@ public class Tools
 
         for (int i = 0 ; i < num; i++)
         {
-            resultnum += rnd.Next(minValue, maxValue).ToString();
+            lock (rnd)
+            {
+                resultnum += rnd.Next(minValue, maxValue + 1).ToString();
+            }
         }
         return resultnum;
     }

@@ -163,9 +163,8 @@ public class UtilHelper
     public static string GetTimeStamp()
     {
         DateTime dt = System.Convert.ToDateTime("1970-01-01 00:00:00");
-        // Seconds from the epoch to local wall-clock time, rounded up, with no time-zone
-        // adjustment.
-        return Math.Ceiling((DateTime.Now - dt).TotalSeconds).ToString();
+        // Seconds from the epoch to now in UTC, rounded up.
+        return Math.Ceiling((DateTime.UtcNow - dt).TotalSeconds).ToString();
     }
     public static string GetRandNonce()
     {
@@ -207,9 +206,11 @@ public class UtilHelper
         requestStream.Close();
 
         //请求响应
-        HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-        string strResult = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("utf-8")).ReadToEnd();
-        return strResult;
+        using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+        using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding("utf-8")))
+        {
+            return reader.ReadToEnd();
+        }
     }
 
     /// <summary>
@@ -277,9 +278,10 @@ public class UtilHelper
         {
             encoding = "UTF-8"; //默认编码  
         }
-        StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding(encoding));
-
-        result = reader.ReadToEnd();
+        using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.GetEncoding(encoding)))
+        {
+            result = reader.ReadToEnd();
+        }
         return result;
     }
 

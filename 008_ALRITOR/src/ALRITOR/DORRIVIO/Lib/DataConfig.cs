@@ -24,7 +24,7 @@ namespace ALRITOR.DORRIVIO.Lib
         public String GetKey()
         {
             
-            return "YOUR_MCH_API_KEY";
+            return System.Configuration.ConfigurationManager.AppSettings["KEY"];
 
         }
 
