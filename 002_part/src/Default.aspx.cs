@@ -2,7 +2,6 @@ using Loogn.WeiXinSDK;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Web;
