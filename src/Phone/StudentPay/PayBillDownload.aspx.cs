@@ -336,12 +336,3 @@ public partial class Phone_StudentPay_PayBillDownload : System.Web.UI.Page
         Response.End();
     }
 }
-
-public partial class BillItem
-{
-    public string IdCard { get; set; }
-
-    public string Comment1 { get; set; }
-
-    public string Comment2 { get; set; }
-}
