@@ -9,15 +9,6 @@ public partial class Phone_Bind_UserBind : System.Web.UI.Page
     protected string strOpenID = string.Empty;
     protected string MobileBindState = "0";
     protected string strIsVaildCode = "0";
-    protected new System.Web.Profile.DefaultProfile Profile
-  {
-        get { return ((System.Web.Profile.DefaultProfile)(this.Context.Profile)); }
-  }
-
-    protected new ASP.global_asax ApplicationInstance
-  {
-        get { return ((ASP.global_asax)(this.Context.ApplicationInstance)); }
-    }
     protected void Page_Load(object sender, EventArgs e)
     {
         strIsVaildCode = ConfigHelper.GetValue("IsVaildCode");
