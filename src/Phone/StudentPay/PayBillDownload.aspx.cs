@@ -95,25 +95,25 @@ public partial class Phone_StudentPay_PayBillDownload : System.Web.UI.Page
                     item.IdCard = Convert.ToString(row["P_V120身份证号"]);
                 }
 
-                var tuple1 = new Tuple<string, decimal>(
+                var fee = new Tuple<string, decimal>(
                     Convert.ToString(row["P_V120应收费项目"]),
                     Convert.ToDecimal(row["P_V120金额"])
                     );
 
 
-                if (!string.IsNullOrEmpty(tuple1.Item1) || tuple1.Item2 != 0M)
+                if (!string.IsNullOrEmpty(fee.Item1) || fee.Item2 != 0M)
                 {
-                    item.Items.Add(tuple1);
+                    item.Items.Add(fee);
                 }
             }
             else if (item.Num == Convert.ToInt32(row["V119SCBZ"]) && !string.IsNullOrEmpty(Convert.ToString(row["P_V120应收费项目"])))
             {
-                var tuple1 = new Tuple<string, decimal>(
+                var fee = new Tuple<string, decimal>(
                   Convert.ToString(row["P_V120应收费项目"]),
                   Convert.ToDecimal(row["P_V120金额"])
                   );
 
-                item.Items.Add(tuple1);
+                item.Items.Add(fee);
             }
         }
         blist.Add(item);
@@ -184,8 +184,8 @@ public partial class Phone_StudentPay_PayBillDownload : System.Web.UI.Page
                 count++;
             }
             var total_cny = total.ToString("#L#E#D#C#K#E#D#C#J#E#D#C#I#E#D#C#H#E#D#C#G#E#D#C#F#E#D#C#.0B0A");
-            var r1 = new Regex("((?<=-|^)[^1-9]*)|((?'z'0)[0A-E]*((?=[1-9])|(?'-z'(?=[F-L\\.]|$))))|((?'b'[F-L])(?'z'0)[0A-L]*((?=[1-9])|(?'-z'(?=[\\.]|$))))");
-            var total_cny2 = r1.Replace(total_cny, @"${b}${z}");
+            var collapseZeros = new Regex("((?<=-|^)[^1-9]*)|((?'z'0)[0A-E]*((?=[1-9])|(?'-z'(?=[F-L\\.]|$))))|((?'b'[F-L])(?'z'0)[0A-L]*((?=[1-9])|(?'-z'(?=[\\.]|$))))");
+            var total_cny2 = collapseZeros.Replace(total_cny, @"${b}${z}");
             var total_cny3 = Regex.Replace(total_cny2, @".", m => "负元空零壹贰叁肆伍陆柒捌玖空空空空空空空分角拾佰仟萬亿兆京垓秭穰"[m.Value[0] - '-'].ToString());
             if (total_cny3.EndsWith("元"))
             {
@@ -234,16 +234,16 @@ public partial class Phone_StudentPay_PayBillDownload : System.Web.UI.Page
             Brush brushfont = new SolidBrush(Color.FromArgb(49, 126, 243));
             Font font = new Font("微软雅黑", 12);
 
-            var x = 0;
-            var y = 0;
+            var dateOffsetX = 0;
+            var dayOffsetX = 0;
             if (bg_type == 3)
             {
-                x = -15;
-                y = -22;
+                dateOffsetX = -15;
+                dayOffsetX = -22;
             }
-            gh.DrawString(item.Date.Year.ToString(), font, brushfont, 105 + x, 68);
-            gh.DrawString(item.Date.Month.ToString(), font, brushfont, 180 + x, 68);
-            gh.DrawString(item.Date.Day.ToString(), font, brushfont, 220 + y, 68);
+            gh.DrawString(item.Date.Year.ToString(), font, brushfont, 105 + dateOffsetX, 68);
+            gh.DrawString(item.Date.Month.ToString(), font, brushfont, 180 + dateOffsetX, 68);
+            gh.DrawString(item.Date.Day.ToString(), font, brushfont, 220 + dayOffsetX, 68);
             gh.DrawString(string.Format("{0}-{1},{2}", item.BillNo, item.Num, serialNo), font, brushfont, 566, 65);
 
             if (bg_type == 3)
@@ -273,36 +273,36 @@ public partial class Phone_StudentPay_PayBillDownload : System.Web.UI.Page
                 count++;
             }
             var total_cny = total.ToString("#L#E#D#C#K#E#D#C#J#E#D#C#I#E#D#C#H#E#D#C#G#E#D#C#F#E#D#C#.0B0A");
-            var r1 = new Regex("((?<=-|^)[^1-9]*)|((?'z'0)[0A-E]*((?=[1-9])|(?'-z'(?=[F-L\\.]|$))))|((?'b'[F-L])(?'z'0)[0A-L]*((?=[1-9])|(?'-z'(?=[\\.]|$))))");
-            var total_cny2 = r1.Replace(total_cny, @"${b}${z}");
+            var collapseZeros = new Regex("((?<=-|^)[^1-9]*)|((?'z'0)[0A-E]*((?=[1-9])|(?'-z'(?=[F-L\\.]|$))))|((?'b'[F-L])(?'z'0)[0A-L]*((?=[1-9])|(?'-z'(?=[\\.]|$))))");
+            var total_cny2 = collapseZeros.Replace(total_cny, @"${b}${z}");
             var total_cny3 = Regex.Replace(total_cny2, @".", m => "负元空零壹贰叁肆伍陆柒捌玖空空空空空空空分角拾佰仟萬亿兆京垓秭穰"[m.Value[0] - '-'].ToString());
             if (total_cny3.EndsWith("元"))
             {
                 total_cny3 = total_cny3 + "整";
             }
 
-            var x1 = 0;
-            var x2 = 0;
+            var totalOffsetY = 0;
+            var totalOffsetX = 0;
             if (bg_type == 3)
             {
-                x1 = -6;
-                x2 = 25;
+                totalOffsetY = -6;
+                totalOffsetX = 25;
             }
-            gh.DrawString(total_cny3, font, brushfont, 158, 310 + x1);
-            gh.DrawString(total.ToString("N2"), font, brushfont, 380 + x2, 310 + x1);
+            gh.DrawString(total_cny3, font, brushfont, 158, 310 + totalOffsetY);
+            gh.DrawString(total.ToString("N2"), font, brushfont, 380 + totalOffsetX, 310 + totalOffsetY);
 
 
-            var x3 = 0;
-            var x4 = 0;
+            var schoolOffsetX = 0;
+            var oper2OffsetX = 0;
             if (bg_type == 3)
             {
-                x3 = -60;
-                x4 = 40;
+                schoolOffsetX = -60;
+                oper2OffsetX = 40;
 
             }
-            gh.DrawString(item.School, font, brushfont, 175 + x3, 338);
+            gh.DrawString(item.School, font, brushfont, 175 + schoolOffsetX, 338);
             gh.DrawString(item.Oper1, font, brushfont, 365, 338);
-            gh.DrawString(item.Oper2, font, brushfont, 518 + x4, 338);
+            gh.DrawString(item.Oper2, font, brushfont, 518 + oper2OffsetX, 338);
             gh.DrawImage(yzpng, new Rectangle(116, 219, 160, 160));
 
             var path = string.Format("{0}-{1}.jpg", item.BillNo, item.Num);
