@@ -105,7 +105,7 @@ public class UtilHelper
         DateTime start = new DateTime(1970, 1, 1);
         // 28800 seconds is eight hours, added to the epoch offset. For example, 0 gives 1970-01-01
         // 08:00 with an Unspecified Kind.
-        return new DateTime((timeStamp + 28800) * 10000000 + start.Ticks);
+        return new DateTime((timeStamp + 28800) * TimeSpan.TicksPerSecond + start.Ticks);
     }
     /// <summary>
     /// DateTime转时间戳     时间戳-28800
@@ -117,7 +117,7 @@ public class UtilHelper
         DateTime start = new DateTime(1970, 1, 1);
         // Inverse of FromUnixTime. The integer division drops sub-second ticks, and 1970-01-01
         // 08:00 gives 0.
-        return (dateTime.Ticks - start.Ticks) / 10000000 - 28800;
+        return (dateTime.Ticks - start.Ticks) / TimeSpan.TicksPerSecond - 28800;
     }
 
     /// <summary>
