@@ -14,7 +14,7 @@ public class ConfigHelper
     {
         // A missing key makes AppSettings return null, so this throws NullReferenceException.
         // Values are trimmed.
-        return ConfigurationManager.AppSettings[key].ToString().Trim();
+        return ConfigurationManager.AppSettings[key].Trim();
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ public class DingCore
     {
         // The log folder is the application root plus the ding_log_id setting. It must already
         // exist, because StreamWriter does not create directories.
-        String path = HttpRuntime.AppDomainAppPath.ToString() + ConfigHelper.GetValue("ding_log_id") + "\\";
+        String path = HttpRuntime.AppDomainAppPath + ConfigHelper.GetValue("ding_log_id") + "\\";
 
         // One file per second; a second write within the same second overwrites it, since append
         // is false.

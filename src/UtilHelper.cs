@@ -51,7 +51,7 @@ public class UtilHelper
         int intPageIndex = 0;
         // Rounds Start/PageSize up: 20/10 gives 2, 25/10 gives 3 and 0 gives 0. A PageSize of 0
         // does not throw here.
-        double pageIndex = (double)Start / (double)PageSize;
+        double pageIndex = (double)Start / PageSize;
         if ((int)pageIndex == pageIndex)
         {
             intPageIndex = (int)pageIndex;
@@ -76,7 +76,7 @@ public class UtilHelper
     public static int GetPageIndexFroWeChat(int Start, int PageSize)
     {
         int intPageIndex = 0;
-        double pageIndex = (double)Start / (double)PageSize;
+        double pageIndex = (double)Start / PageSize;
         // One-based variant: 20/10 gives 3, 25/10 gives 4 and 0 gives 1.
         if ((int)pageIndex == pageIndex)
         {
@@ -130,8 +130,7 @@ public class UtilHelper
         // The epoch is taken in the server's local zone. Convert.ToUInt32 rounds fractional
         // seconds and throws OverflowException for dates before the epoch.
         TimeSpan ts = dt - TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-        uint ret = Convert.ToUInt32(ts.TotalSeconds);
-        return ret;
+        return Convert.ToUInt32(ts.TotalSeconds);
     }
     /// <summary>
     /// 按照当前时间 获取当前时间的时间戳
@@ -152,9 +151,7 @@ public class UtilHelper
         // Keeps only the first 8 of the 16 GUID bytes as a ulong, giving a decimal string of up to
         // 20 digits.
         byte[] buffer = Guid.NewGuid().ToByteArray();
-        ulong timeStamp = BitConverter.ToUInt64(buffer, 0);
-        string sGuid = timeStamp.ToString();
-        return sGuid;
+        return BitConverter.ToUInt64(buffer, 0).ToString();
     }
     /// <summary>
     /// 获取1970年1月1号到现在的秒数，用于微信发送红包
@@ -252,19 +249,15 @@ public class UtilHelper
 
     public static string GetPost(string strAction, string strPostData)
     {
-        string url = strAction;
-
-        HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+        HttpWebRequest request = (HttpWebRequest)WebRequest.Create(strAction);
         request.Method = "POST";
         request.ContentType = "application/json";
-
-        string paraUrlCoded = strPostData;
 
         // StreamWriter writes UTF-8 without a byte order mark. Disposing it closes the request
         // stream, which must happen before GetResponse.
         using (StreamWriter writer = new StreamWriter(request.GetRequestStream()))
         {
-            writer.Write(paraUrlCoded);
+            writer.Write(strPostData);
         }
 
         HttpWebResponse response = (HttpWebResponse)request.GetResponse();
@@ -287,9 +280,7 @@ public class UtilHelper
 
     public static string ToJson(object obj)
     {
-        string jsonStr;
-        jsonStr = JsonConvert.SerializeObject(obj);
-        return jsonStr;
+        return JsonConvert.SerializeObject(obj);
     }
 
     /// <summary>
