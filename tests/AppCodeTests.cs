@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using Xunit;
 
-/// <summary>Job 16: the App_Code rules that the pages rest on.</summary>
+/// <summary>The App_Code rules that the pages rest on.</summary>
 public class AppCodeTests
 {
     [Fact]

@@ -1,7 +1,7 @@
 using System;
 using Xunit;
 
-/// <summary>Jobs 4-11 and 13-15: the binding, student, finance and headmaster pages on data put in the database.</summary>
+/// <summary>The binding, student, finance and headmaster pages on data put in the database.</summary>
 public class PageTests
 {
     [Theory]

@@ -4,7 +4,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>Job 12: PayBillDownload.aspx draws one receipt per V119SCBZ group and sends one as a download.</summary>
+/// <summary>PayBillDownload.aspx draws one receipt per V119SCBZ group and sends one as a download.</summary>
 public class ReceiptTests
 {
     /// <summary>Puts the rows of serial in the bill table: (receipt number, bill no, item, amount) each.</summary>

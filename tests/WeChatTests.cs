@@ -6,7 +6,7 @@ using System.Text;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-/// <summary>Jobs 1-3 through the running site and the WeChat platform stand-in, and the sign-in of each SysType.</summary>
+/// <summary>The start, the home page and the template message through the running site and the WeChat platform stand-in, and the sign-in of each SysType.</summary>
 public class WeChatTests
 {
     static readonly string AppId = Site.Setting("APPID");
